@@ -1,0 +1,5 @@
+/*
+ * Where the player picks an avatar for a new game.
+ */
+public class AvatarSelectionView : BaseView
+{}

@@ -1,0 +1,5 @@
+/*
+ * The game's credits.
+ */
+public class CreditsView : BaseView
+{}

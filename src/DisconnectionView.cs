@@ -1,0 +1,5 @@
+/*
+ * Tells the player that the connection to the server was lost.
+ */
+public class DisconnectionView : BaseView
+{}
