@@ -59,7 +59,8 @@ public abstract class GameTest : IDisposable
     protected void Boot()
     {
         UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot"));
-        RunUntil(() => Shown<TitleMenuView>() || Shown<LoginView>() || Shown<GenericMessageView>());
+        // The loading view hides when the boot is over.
+        RunUntil(() => ViewManager.instance.GetView<LoadingView>() != null && !Shown<LoadingView>());
     }
 
     protected static bool Shown<T>() where T : BaseView
