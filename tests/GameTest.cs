@@ -23,6 +23,33 @@ public abstract class GameTest : IDisposable
         Application.logMessageReceived = (text, stack, type) => logs.Add(type + ": " + text);
         PlayerPrefs.folder = Directory.CreateTempSubdirectory().FullName;
         Resources.root = Path.Combine(AppContext.BaseDirectory, "Resources");
+        SystemInfo.systemMemorySize = 4096;
+        SystemInfo.graphicsMemorySize = 1024;
+        SystemInfo.deviceModel = "Stand-in device";
+        Screen.SetResolution(1280, 720, false);
+    }
+
+    /// <summary>Loads and instantiates a test prefab from tests/TestResources, with Game for the sounds.</summary>
+    protected GameObject Spawn(string path)
+    {
+        if (Game.instance == null)
+            new GameObject("Game").AddComponent<Game>();
+        Filament.Audio.SoundManager.configuration.directory = "Sounds/";
+        Resources.root = Path.Combine(AppContext.BaseDirectory, "TestResources");
+        return UnityEngine.Object.Instantiate(Resources.Load<GameObject>(path));
+    }
+
+    /// <summary>The sounds that start playing during the action.</summary>
+    protected static string[] Played(Action action)
+    {
+        var before = UnityEngine.Object.FindObjectsOfType<Filament.Audio.SoundInterface>();
+        action();
+        return UnityEngine.Object.FindObjectsOfType<Filament.Audio.SoundInterface>().Except(before).Select(s => s.soundName).ToArray();
+    }
+
+    protected static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
     }
 
     public void Dispose()

@@ -53,7 +53,7 @@ public class SaveTests : GameTest
         Assert.False(SaveManager.instance.hasSave);
         Assert.Equal("success", Run(SaveManager.instance.SaveGame));
         Assert.True(SaveManager.instance.hasSave);
-        Assert.InRange(session.playtime, 10, 11);
+        Assert.Equal(Time.time, session.playtime, 3);
 
         Assert.Equal("success", Run(SaveManager.instance.NewGame));
         Assert.Equal(0, session.currentTurn);
