@@ -16,10 +16,21 @@ public class Game : MonoBehaviour
     /// </summary>
     public readonly string[] MUSIC_NAMES = new[] { "music_title", "music_gameplay" };
 
+    [SerializeField]
     [Tooltip("Seconds between analytics keep-alive events.")]
-    public float googleKeepAliveInterval = 60;
+    private float _googleKeepAliveInterval = 60;
+    [SerializeField]
+    private GoogleAnalyticsV4 _googleAnalytics;
 
-    public GoogleAnalyticsV4 googleAnalytics;
+    public float googleKeepAliveInterval
+    {
+        get { return _googleKeepAliveInterval; }
+    }
+
+    public GoogleAnalyticsV4 googleAnalytics
+    {
+        get { return _googleAnalytics; }
+    }
 
     public GameSession session { get; set; }
 

@@ -127,6 +127,9 @@ public class SaveTests : GameTest
         Assert.Null(server.brainpopSave);
         Assert.False(SaveManager.instance.hasSave);
         Assert.Equal("failure", Run(SaveManager.instance.LoadGame));
+        server.brainpopSave = "saved";
+        Assert.Equal("success", Run(SaveManager.instance.ClearGame));
+        Assert.Null(server.brainpopSave);
     }
 
     [Fact]

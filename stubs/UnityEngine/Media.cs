@@ -181,7 +181,7 @@ namespace UnityEngine
     /// <summary>GET, or POST with a form; done when the answer or the error is in.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        private static readonly HttpClient _client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
         private readonly Task _task;
 
         public WWW(string url) : this(url, null) { }
