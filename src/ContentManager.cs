@@ -50,7 +50,6 @@ public class ContentManager : MonoBehaviour
             BaseTaskContent task = new BaseTaskContent();
             task.id = node["id"];
             task.type = Utils.Util.ParseEnum<TaskType>(node["type"]);
-            task.title = node["title"];
             _tasks[task.id] = task;
         }
         foreach (JSONNode node in data["issues"].Children)

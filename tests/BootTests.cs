@@ -13,7 +13,7 @@ public class BootTests : GameTest
         Assert.True(Shown<TitleMenuView>());
         Assert.False(Shown<LoadingView>());
         Assert.False(WebManager.instance.isConnected);
-        Assert.Equal("music_title", Filament.Audio.SoundManager.music.soundName);
+        Assert.Equal("music_title", Filament.Audio.SoundManager.music.GetComponent<AudioSource>().clip.name);
     }
 
     [Fact]

@@ -44,7 +44,7 @@ public abstract class GameTest : IDisposable
     {
         var before = UnityEngine.Object.FindObjectsOfType<Filament.Audio.SoundInterface>();
         action();
-        return UnityEngine.Object.FindObjectsOfType<Filament.Audio.SoundInterface>().Except(before).Select(s => s.soundName).ToArray();
+        return UnityEngine.Object.FindObjectsOfType<Filament.Audio.SoundInterface>().Except(before).Select(s => s.GetComponent<AudioSource>().clip.name).ToArray();
     }
 
     protected static void SetField(object target, string name, object value)
@@ -118,6 +118,6 @@ public abstract class GameTest : IDisposable
 
     protected static string[] Sounds()
     {
-        return UnityEngine.Object.FindObjectsOfType<Filament.Audio.SoundInterface>().Select(s => s.soundName).ToArray();
+        return UnityEngine.Object.FindObjectsOfType<AudioSource>().Select(s => s.clip.name).ToArray();
     }
 }

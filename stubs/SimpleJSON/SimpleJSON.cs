@@ -40,9 +40,6 @@ namespace SimpleJSON
             set { Value = value ? "true" : "false"; }
         }
 
-        public JSONArray AsArray { get { return this as JSONArray; } }
-        public JSONClass AsObject { get { return this as JSONClass; } }
-
         public static implicit operator JSONNode(string s) { return new JSONData(s); }
         public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }
 
@@ -229,7 +226,6 @@ namespace SimpleJSON
 
         public override int Count { get { return _items.Count; } }
         public override IEnumerable<JSONNode> Children { get { return _items.Values.ToList(); } }
-        public IEnumerable<string> Keys { get { return _items.Keys.ToList(); } }
 
         public override void Add(string key, JSONNode item) { _items[key ?? string.Empty] = item; }
 

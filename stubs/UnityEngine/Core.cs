@@ -93,8 +93,6 @@ namespace UnityEngine
         internal bool _active = true;
         internal bool _isAsset;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
 
         internal GameObject(string name, bool isAsset)

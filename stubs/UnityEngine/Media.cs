@@ -179,7 +179,7 @@ namespace UnityEngine
     }
 
     /// <summary>GET, or POST with a form; done when the answer or the error is in.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient _client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
         private readonly Task _task;
@@ -215,7 +215,5 @@ namespace UnityEngine
                 error = e.Message;
             }
         }
-
-        public void Dispose() { }
     }
 }

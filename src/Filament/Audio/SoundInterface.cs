@@ -15,10 +15,6 @@ namespace Filament.Audio {
             _source = GetComponent<AudioSource> ();
         }
 
-        public string soundName {
-            get { return _source.clip != null ? _source.clip.name : null; }
-        }
-
         public float volume {
             get { return _source.volume; }
             set { _source.volume = value; }
