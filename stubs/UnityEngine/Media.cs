@@ -145,7 +145,6 @@ namespace UnityEngine
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return _behaviours.OfType<T>().ToArray(); }
 
         public void SetBool(string name, bool value) { _bools[name] = value; }
-        public bool GetBool(string name) { return _bools.TryGetValue(name, out bool v) && v; }
         public void SetTrigger(string name) { _bools[name] = true; }
 
         public void Play(string stateName)

@@ -150,7 +150,6 @@ namespace UnityEngine
 
         public static void InitState(int seed) { _random = new System.Random(seed); }
         public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
     }
 
     /// <summary>Records what it is asked to draw.</summary>
