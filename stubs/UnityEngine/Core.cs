@@ -380,7 +380,7 @@ namespace UnityEngine
                     continue;
                 }
                 object current = top.Current;
-                if (current is IEnumerator nested)
+                if (current is IEnumerator nested && !(current is CustomYieldInstruction))
                 {
                     _stack.Push(nested);
                     continue;
@@ -401,7 +401,7 @@ namespace UnityEngine
             switch (_waitingOn)
             {
                 case Coroutine other: return other._done;
-                case CustomYieldInstruction custom: return !custom.keepWaiting;
+                case CustomYieldInstruction custom: return _frame < Time.frameCount && !custom.keepWaiting;
                 case AsyncOperation operation: return operation.isDone;
                 default: return _frame < Time.frameCount;
             }

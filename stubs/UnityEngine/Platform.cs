@@ -110,7 +110,7 @@ namespace UnityEngine
     /// <summary>Kept in one JSON file that survives restarts, written on Save.</summary>
     public static class PlayerPrefs
     {
-        private static string _folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-stand-in");
+        private static string _folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "unity-stand-in");
         private static Dictionary<string, string> _values;
 
         public static string folder
