@@ -1,6 +1,6 @@
 /*
- * One issue toggle of the agenda screen. It wraps a Toggle, marks itself selected when clicked on
- * and raises onClick.
+ * One issue toggle of the agenda screen. It wraps a Toggle, is selected while the toggle is on and
+ * raises onClick when it turns on.
  */
 using System;
 using UnityEngine;
@@ -35,12 +35,11 @@ public class AgendaToggleControl : MonoBehaviour
 
   private void HandleValueChanged(bool value)
   {
+    isSelected = value;
     if(value == false)
     {
       return;
     }
-
-    isSelected = true;
 
     if(onClick != null)
     {

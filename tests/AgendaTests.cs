@@ -74,6 +74,9 @@ public class AgendaTests : GameTest
         Assert.False(deficit.isOn);
         Assert.Contains("toggle_youth", Sounds());
         Assert.Equal(ContentManager.instance.GetIssue(IssueType.Kids).description, Description());
+        view.Hide();
+        view.Show();
+        Assert.DoesNotContain(view.GetComponentsInChildren<AgendaToggleControl>(), t => t.isSelected);
     }
 
     [Fact]

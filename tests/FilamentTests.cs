@@ -61,6 +61,10 @@ public class FilamentTests : GameTest
         CommandParserUtility parser = new CommandParserUtility(2);
         Assert.Throws<Exception>(() => parser.SetCommand("list", "", args => ""));
         Assert.Throws<Exception>(() => parser.ParseCommand("macro help list"));
+        CommandParserUtility ignoring = new CommandParserUtility(2, true);
+        Assert.Throws<Exception>(() => ignoring.ParseCommand("macro HELP list"));
+        ignoring.RemoveCommand("LIST");
+        Assert.DoesNotContain("list", ignoring.Commands);
         Assert.Throws<KeyNotFoundException>(() => parser.ParseCommand("LIST"));
         parser.ParseCommand("list");
         Assert.Equal(new[] { "list", "LIST" }, parser.history.ToArray());

@@ -94,7 +94,7 @@ namespace Filament.Console {
         /// <param name="helpText">What the command does displayed to the user.</param>
         /// <param name="command">The command.</param>
         public void SetCommand(string name, string helpText, StringCommand command) {
-            if (RESERVED_COMMANDS.Contains (name)) {
+            if (RESERVED_COMMANDS.Contains (_ignoreCase ? name.ToLower () : name)) {
                 throw new Exception ("The command " + name + " is reserved!");
             }
             SetCommandInternal (name, helpText, command);
@@ -115,6 +115,9 @@ namespace Filament.Console {
         /// </summary>
         /// <param name="name">The name of the command to remove.</param>
         public void RemoveCommand(string name) {
+            if (_ignoreCase) {
+                name = name.ToLower ();
+            }
             _commands.Remove (name);
             _commandHelp.Remove (name);
         }
