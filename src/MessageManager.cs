@@ -151,11 +151,10 @@ ViewManager.instance.onViewUnloaded += HandleGameplayUnloaded;
     }
 
     /// <summary>
-    /// Turns the new rating into a fraction of maxApprovalRating and queues at most one warning.
-    /// The else-if means the zero warning is considered only when the low tip is completed or the
-    /// fraction is above the low threshold. Example: with max 100, low threshold 0.25 and zero
-    /// threshold 0.05, a new value of 30 gives 0.3 and shows nothing, while 20 gives 0.2 and shows
-    /// the low warning.
+    /// Turns the new rating into a fraction of maxApprovalRating and queues at most one warning:
+    /// the low one between the two thresholds, the zero one at or below the zero threshold.
+    /// Example: with max 100, low threshold 0.25 and zero threshold 0.05, a new value of 30 gives
+    /// 0.3 and shows nothing, 20 gives 0.2 and shows the low warning, and 4 shows the zero one.
     /// </summary>
     void HandleApprovalWarnings(float oldValue, float newValue, bool showEffect)
     {
@@ -169,7 +168,7 @@ ViewManager.instance.onViewUnloaded += HandleGameplayUnloaded;
         Settings.General generalSettings = SettingsManager.instance.settings.generalSettings;
         float percent = (float)newValue / generalSettings.maxApprovalRating;
 
-        if (percent <= generalSettings.lowApprovalTutorialThreshold && !lowTutorialState.isCompleted)
+        if (percent <= generalSettings.lowApprovalTutorialThreshold && percent > generalSettings.zeroApprovalMessageThreshold && !lowTutorialState.isCompleted)
         {
             ViewManager.instance.GetView<AideView>().Show(new LowApprovalTutorialMessage(new string[] { "Aide_ApprovalLow" }));
         }

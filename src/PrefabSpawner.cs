@@ -87,10 +87,12 @@ public class PrefabSpawner : MonoBehaviour
     if(prefab != null)
     {
       // The active flag is set on the prefab before cloning, so the copy starts active or inactive
-      // to match.
+      // to match. The prefab's own flag is put back right after.
+      bool wasActive = prefab.activeSelf;
       prefab.SetActive(!disableOnSpawn);
 
       GameObject instance = Instantiate<GameObject>(prefab);
+      prefab.SetActive(wasActive);
 
       // Change name if prefab name is given.
       if(prefabName != null && prefabName.Length > 0)

@@ -9,6 +9,7 @@
  */
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Singleton MonoBehaviour class to manage current game.
@@ -345,10 +346,12 @@ public class SaveManager : MonoBehaviour
 
             if (tempSession.uid == WebManager.instance.uid)
             {
-                // Both timestamps were written by DateTime.Now.ToString in SaveGame and are read
-                // with DateTime.Parse, both of which use the current culture's format.
-                DateTime localTimestamp = DateTime.Parse(tempSession.timeStamp);
-                DateTime remoteTimestamp = DateTime.Parse(session.timeStamp);
+                // SaveGame writes UTC in the round-trip format, which reads the same in any culture
+                // and time zone; an older stamp in local time is read as local. A missing or
+                // unreadable stamp counts as the oldest.
+                DateTime localTimestamp, remoteTimestamp;
+                DateTime.TryParse(tempSession.timeStamp, null, DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal, out localTimestamp);
+                DateTime.TryParse(session.timeStamp, null, DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal, out remoteTimestamp);
                 UnityEngine.Debug.Log("SaveManager.LoadGame: LOCAL-TIME="+localTimestamp+" | REMOTE-TIME="+remoteTimestamp);
 
                 if (localTimestamp > remoteTimestamp)
@@ -401,10 +404,10 @@ public class SaveManager : MonoBehaviour
         // Update playtime before saving.
         Game.instance.UpdatePlaytime();
 
-        // Stamps the local time and the WebManager uid before serializing so a later load can
+        // Stamps the time and the WebManager uid before serializing so a later load can
         // match and compare copies; the uid is written even for local saves.
         GameSession session = Game.instance.session;
-        session.timeStamp = DateTime.Now.ToString();
+        session.timeStamp = DateTime.UtcNow.ToString("o");
         session.uid = WebManager.instance.uid;
 
         // Serialize session xml.

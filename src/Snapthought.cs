@@ -33,6 +33,7 @@ public class Snapthought : MonoBehaviour
         tex.Apply();
 
         var jpg = tex.EncodeToJPG();
+        Destroy(tex);
         string jpgString = System.Convert.ToBase64String(jpg);
 
         Application.ExternalCall("sendImage", jpgString);

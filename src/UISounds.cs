@@ -1,11 +1,11 @@
 /*
  * Wires sound playback onto UI buttons and toggles. When _auto is set, Awake calls AddSounds,
  * which attaches listeners to this object, its children or both, depending on _mode. Click and
- * value-change sounds hang off the controls' own events, while hover sounds hang off a
- * PointerListeners component that is found or added on each control. Each handler checks the
- * control's state and plays the assigned clip through Game.instance.PlaySFX by the clip's name, so
- * a clip only names a sound and a missing clip means silence. Listeners are added and never
- * removed, so each AddSounds call adds another set.
+ * value-change sounds hang off the controls' own events, while hover sounds and the disabled-click
+ * sound hang off a PointerListeners component that is found or added on each control. Each
+ * handler checks the control's state and plays the assigned clip through Game.instance.PlaySFX by
+ * the clip's name, so a clip only names a sound and a missing clip means silence. Listeners are
+ * added and never removed, so each AddSounds call adds another set.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -142,6 +142,8 @@ public class UISounds : MonoBehaviour
 
     pListeners.onEnter += () => HandleOnButtonOver(button);
     pListeners.onExit += () => HandleOnButtonOut(button);
+    // A button that is not interactable sends no onClick, so its press plays clickDisabled.
+    pListeners.onDown += () => { if(button.interactable == false) HandleOnClick(button); };
   }
 
   /// <summary>

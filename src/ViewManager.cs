@@ -59,7 +59,12 @@ public class ViewManager : MonoBehaviour
     }
 
     // The canvas's camera is swapped for the preload camera during loading and put back at the
-    // end, so the views render with that camera while they are primed.
+    // end, so the views render with that camera while they are primed. A load already running on
+    // this canvas is waited for, so that its real camera is the one kept.
+    while(canvas.worldCamera == _preloadCamera)
+    {
+      yield return null;
+    }
     Camera oldCam = canvas.worldCamera;
 
     // Replace camera on canvas with pre-load camera so we can render views.

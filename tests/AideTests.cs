@@ -81,16 +81,16 @@ public class AideTests : GameTest
     }
 
     [Fact]
-    public void ApprovalWarningsShowAtLowThenZero()
+    public void ApprovalWarningsShowAtZeroAndLow()
     {
         session.approvalRating = 30;
         Assert.Null(Aide());
+        session.approvalRating = 4;
+        Assert.Equal(Text("Aide_ApprovalZero"), Aide());
+        Click("NEXT");
         session.approvalRating = 20;
         Assert.Equal(Text("Aide_ApprovalLow"), Aide());
         Assert.True(Util.FindChildRecursively(ViewManager.instance.GetView<AideView>().transform, "Disappointed").gameObject.activeSelf);
-        Click("NEXT");
-        session.approvalRating = 4;
-        Assert.Equal(Text("Aide_ApprovalZero"), Aide());
     }
 
     [Fact]

@@ -233,6 +233,7 @@ public class ComponentTests : GameTest
         Assert.Equal(1, parent.transform.childCount);
         Assert.Equal("Spawned(Clone)", parent.transform.GetChild(0).name);
         Assert.False(parent.transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(Resources.Load<GameObject>("Spawned").activeSelf);
     }
 
     [Fact]

@@ -51,13 +51,17 @@ public class ConsoleTests : GameTest
         Enter("macro ls list");
         Enter("LS");
         Enter("nope");
+        Enter("macro loop loop");
+        Enter("loop");
         Assert.Equal(new[]
         {
             ">help\nhelp [command]: Get help with a command.",
             ">macro ls list\nls => list",
             ">LS\nhelp\nlist\nmacro\nls\n",
             "Error executing command! nope is not a valid command.",
-        }, Results().Skip(Results().Length - 4));
+            ">macro loop loop\nloop => loop",
+            "Error executing command! The macro loop calls itself!",
+        }, Results().Skip(Results().Length - 6));
         Assert.Equal("", input.text);
     }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Utils;
 using Xunit;
 
 public class ManagerTests : GameTest
@@ -11,12 +12,14 @@ public class ManagerTests : GameTest
         List<BaseView> loaded = new List<BaseView>(), unloaded = new List<BaseView>();
         ViewManager.instance.onViewLoaded += loaded.Add;
         ViewManager.instance.onViewUnloaded += unloaded.Add;
+        ViewManager.instance.LoadViews(null, "MidCanvas", typeof(CongressCutsceneView));
         LoadViews(typeof(IntermissionView), typeof(TitleMenuView));
         Assert.Contains("Error: TitleMenuView is already already loaded!", logs);
         IntermissionView view = ViewManager.instance.GetView<IntermissionView>();
-        Assert.Equal(new BaseView[] { view }, loaded);
+        Assert.Equal(new BaseView[] { ViewManager.instance.GetView<CongressCutsceneView>(), view }, loaded);
         Assert.False(view.gameObject.activeSelf);
-        Assert.Equal(8, ViewManager.instance.GetAllViews().Length);
+        Assert.Null(Util.FindChildRecursively(ViewManager.instance.transform, "MidCanvas").GetComponent<Canvas>().worldCamera);
+        Assert.Equal(9, ViewManager.instance.GetAllViews().Length);
 
         view.Show();
         ViewManager.instance.HideAllViews();

@@ -109,6 +109,10 @@ public class SaveTests : GameTest
         PlayerPrefs.SetString(SaveManager.instance.LOGGED_IN_USER_KEY, Saved("alice", 4, DateTime.Now.AddHours(-1)));
         Run(SaveManager.instance.LoadGame);
         Assert.Equal(2, session.currentTurn);
+
+        PlayerPrefs.SetString(SaveManager.instance.LOGGED_IN_USER_KEY, new GameSession { uid = "alice", currentTurn = 4 }.Save());
+        Assert.Equal("success", Run(SaveManager.instance.LoadGame));
+        Assert.Equal(2, session.currentTurn);
     }
 
     [Fact]

@@ -28,6 +28,10 @@ namespace Filament.Console {
         /// SetCommandInternal, which does no such check.
         /// </summary>
         private HashSet<string> RESERVED_COMMANDS = new HashSet<string> ();
+        /// <summary>
+        /// Names of the macros now running, so a macro that reaches itself again stops with an error.
+        /// </summary>
+        private HashSet<string> _runningMacros = new HashSet<string> ();
 
         public CommandParserUtility(int historyLength = 10, bool ignoreCase = false) {
             _historyLength = historyLength;
@@ -80,9 +84,17 @@ namespace Filament.Console {
             string command = joinedCommand.ToString ();
             string helpText = args [0] + " => " + command;
             // Going through SetCommand means a macro can't be named help, list or macro, because
-            // that throws back to the caller; any other existing name is replaced.
+            // that throws back to the caller; any other existing name is replaced. A macro that runs
+            // itself again, directly or through other macros, throws instead of recursing forever.
             SetCommand (args [0], helpText, (string[] args2) => {
-                return ParseCommand (command);     
+                if (!_runningMacros.Add (args [0])) {
+                    throw new Exception ("The macro " + args [0] + " calls itself!");
+                }
+                try {
+                    return ParseCommand (command);
+                } finally {
+                    _runningMacros.Remove (args [0]);
+                }
             });
             return helpText;
         }
@@ -167,6 +179,9 @@ namespace Filament.Console {
         }
 
         private string GetHelp(string command) {
+            if (_ignoreCase) {
+                command = command.ToLower ();
+            }
             if (_commandHelp.ContainsKey (command)) {
                 return _commandHelp [command];
             } else {
