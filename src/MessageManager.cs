@@ -166,7 +166,7 @@ ViewManager.instance.onViewUnloaded += HandleGameplayUnloaded;
             return;
 
         Settings.General generalSettings = SettingsManager.instance.settings.generalSettings;
-        float percent = (float)newValue / generalSettings.maxApprovalRating;
+        float percent = newValue / generalSettings.maxApprovalRating;
 
         if (percent <= generalSettings.lowApprovalTutorialThreshold && percent > generalSettings.zeroApprovalMessageThreshold && !lowTutorialState.isCompleted)
         {
